@@ -1,0 +1,32 @@
+using UnityEngine;
+using static soldavex.ValheimMods.Prototypes;
+using HarmonyLib;
+
+namespace soldavex.ValheimMods
+{
+  class MagicBuilder
+  {
+    /// <summary>
+    /// Magic items get no melee secondary attack, only a spear-based throw that costs 3 stamina.
+    /// </summary>
+    public static SecondaryAttacks GetSecondaryAttacks(ItemDrop.ItemData item)
+    {
+      SecondaryAttacks process = new SecondaryAttacks();
+      AttackPrototype spear = GetAttackPrototype("SpearBronze");
+      Logging log = Logging.GetLogger();
+
+      process.melee = null;
+
+      log.Debug("Creating magic secondary projectile attack");
+      // Cloned so that the shared SpearBronze prototype is left untouched.
+      process.projectile = spear.secondaryAttack.Clone();
+      process.projectile.m_attackStamina = 3f;
+      process.projectile.m_attackAnimation = spear.secondaryAttack.m_attackAnimation;
+      Traverse.Create(process.projectile).Field("m_animEvent").SetValue(spear.secondaryAnimationEvent);
+      // The projectile prefab inherited from the spear is cleared.
+      process.projectile.m_attackProjectile = null;
+
+      return process;
+    }
+  }
+}
