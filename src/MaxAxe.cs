@@ -172,7 +172,7 @@ namespace soldavex.ValheimMods
 
         private void OnDestroy() 
         {
-            harmony.UnpatchSelf();
+            harmony.UnpatchAll(harmony.Id);
         }
 
 

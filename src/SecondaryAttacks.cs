@@ -1,4 +1,5 @@
 using UnityEngine;
+using static ItemDrop;
 using static ItemDrop.ItemData;
 using static Skills;
 

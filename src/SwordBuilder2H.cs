@@ -1,3 +1,4 @@
+using static ItemDrop;
 using static ItemDrop.ItemData;
 using UnityEngine;
 using static Skills;

@@ -1,4 +1,5 @@
 using System.Linq;
+using static ItemDrop;
 using static ItemDrop.ItemData;
 using UnityEngine;
 using static Skills;
