@@ -93,7 +93,7 @@ public static class HostProgram
     public static void Quit()
     {
         EngineLoop.Shutdown();
-        Debug.Log("Quit");
+        Debug.Log($"Quit, {HarmonyLib.Harmony.GetAllPatchedMethods().Count(m => HarmonyLib.Harmony.GetPatchInfo(m).Owners.Count > 0)} methods still patched");
     }
 
     private static ItemDrop.ItemData FindItem(string prefab)

@@ -143,7 +143,7 @@ public class Attack
         m_character.GetSEMan().ModifyAttack(m_weapon.m_shared.m_skillType, ref hitData);
 
         Transform me = m_character.transform;
-        Vector3 spawnPoint = me.position + Vector3.up * 1.5f + me.forward * 0.5f;
+        Vector3 spawnPoint = me.position + Vector3.up * 1.4f + me.forward * 0.5f;
         Vector3 aim = me.forward;
         aim = Quaternion.AngleAxis(m_launchAngle, Vector3.Cross(Vector3.up, aim)) * aim;
         float accuracy = m_projectileAccuracy;

@@ -13,7 +13,7 @@ public class Character : MonoBehaviour, IDestructible
     public Faction m_faction = Faction.ForestMonsters;
     public float m_health = 100f;
     public float m_radius = 0.6f;
-    public float m_height = 2f;
+    public float m_height = 2.5f;
     protected ZNetView m_nview;
     protected ZSyncAnimation m_zanim;
     protected Animator m_animator;

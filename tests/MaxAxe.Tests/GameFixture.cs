@@ -51,19 +51,40 @@ namespace MaxAxe.Tests
         public void Set(string section, string key, object value) => Setting(section, key).BoxedValue = value;
 
         /// <summary>Settings back to their defaults, hands and inventory empty, the world cleared.</summary>
-        public void Reset(params string[] settings)
+        public void Reset(params object[] settings)
         {
             Run("wait 1");
             foreach (KeyValuePair<ConfigDefinition, ConfigEntryBase> entry in Plugin.Config)
             {
                 if (!Equals(entry.Value.BoxedValue, entry.Value.DefaultValue)) entry.Value.BoxedValue = entry.Value.DefaultValue;
             }
-            for (int i = 0; i + 2 < settings.Length + 1; i += 3) Set(settings[i], settings[i + 1], settings[i + 2]);
+            for (int i = 0; i + 2 < settings.Length; i += 3) Set((string)settings[i], (string)settings[i + 1], settings[i + 2]);
             foreach (ItemDrop.ItemData item in Player.GetInventory().GetAllItems().ToList()) Player.UnequipItem(item, false);
             Player.GetInventory().GetAllItems().Clear();
             foreach (ItemDrop drop in UnityEngine.Object.FindObjectsOfType<ItemDrop>()) UnityEngine.Object.DestroyImmediate(drop.gameObject);
             foreach (Character c in Character.GetAllCharacters().Where(c => !c.IsPlayer()).ToList()) UnityEngine.Object.DestroyImmediate(c.gameObject);
             Run("wait 0.1");
+        }
+
+        /// <summary>Runs the host program in its own folder with the given input and returns its output.</summary>
+        public static string RunHostProcess(string workDir, string input, params string[] args)
+        {
+            Directory.CreateDirectory(workDir);
+            var start = new System.Diagnostics.ProcessStartInfo("dotnet")
+            {
+                WorkingDirectory = workDir,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                UseShellExecute = false
+            };
+            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "MaxAxeHost.dll"));
+            foreach (string arg in args) start.ArgumentList.Add(arg);
+            using var process = System.Diagnostics.Process.Start(start);
+            process.StandardInput.Write(input);
+            process.StandardInput.Close();
+            string text = process.StandardOutput.ReadToEnd();
+            process.WaitForExit(60000);
+            return text;
         }
 
         public void Dispose()
