@@ -57,6 +57,9 @@ public class Attack
         ItemDrop.ItemData weapon, Attack previousAttack, float timeSinceLastAttack, float attackDrawPercentage)
     {
         if (string.IsNullOrEmpty(m_attackAnimation)) return false;
+        // A weapon with an ammo type (the tankard's mead) needs that ammo in the inventory.
+        if (!string.IsNullOrEmpty(weapon.m_shared.m_ammoType)
+            && character.GetInventory().GetAllItems().Find(i => i != weapon && i.m_shared.m_ammoType == weapon.m_shared.m_ammoType) == null) return false;
         m_character = character;
         m_body = body;
         m_zanim = zanim;
