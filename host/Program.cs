@@ -252,6 +252,8 @@ public static class HostProgram
         {
             InventoryGrid.Element element = grid.GetElements().Find(e => e.m_pos.x == i.m_gridPos.x && e.m_pos.y == i.m_gridPos.y);
             string amount = element != null && element.m_amount.text != "" ? $" amount text {element.m_amount.text} {element.m_amount.color}" : "";
+            Text hotkey = i.m_gridPos.y == 0 ? UnityEngine.Object.FindObjectOfType<HotkeyBar>().GetElements()[i.m_gridPos.x].m_amount : null;
+            if (hotkey != null && hotkey.text != "") amount += $" hotkey {hotkey.color}";
             Say($"{i.m_dropPrefab?.name} {i.m_stack}/{i.m_shared.m_maxStackSize} durability {i.m_durability:0.#}/{i.GetMaxDurability():0.#} quality {i.m_quality} slot {i.m_gridPos}{(i.m_equiped ? " equipped" : "")}{amount}");
         }
         Say($"Right hand {player.GetRightItem()?.m_dropPrefab?.name ?? "empty"}, left hand {player.GetLeftItem()?.m_dropPrefab?.name ?? "empty"}");

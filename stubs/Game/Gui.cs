@@ -99,6 +99,12 @@ public class HotkeyBar : MonoBehaviour
 
     public List<ElementData> GetElements() { return m_elements; }
 
+    /// <summary>Follows the local player's inventory each frame, as the game's bar does.</summary>
+    private void Update()
+    {
+        if (Player.m_localPlayer != null) UpdateIcons(Player.m_localPlayer);
+    }
+
     private void UpdateIcons(Player player)
     {
         Inventory inventory = player.GetInventory();
@@ -152,6 +158,16 @@ public class InventoryGui : MonoBehaviour
     private void Awake()
     {
         instance = this;
+    }
+
+    /// <summary>
+    /// Keeps the player grid current each frame, as the game does while the inventory is open (the
+    /// stand-in's screen is never reported open, so keys stay free).
+    /// </summary>
+    private void Update()
+    {
+        Player player = Player.m_localPlayer;
+        if (player != null) m_playerGrid.UpdateInventory(player.GetInventory(), player, null);
     }
 
     public static bool IsVisible() { return instance != null && instance.m_visible; }
