@@ -158,7 +158,8 @@ public static class HostProgram
                     break;
                 case "pickup":
                     ItemDrop nearest = UnityEngine.Object.FindObjectsOfType<ItemDrop>().OrderBy(d => Vector3.Distance(d.transform.position, player.transform.position)).FirstOrDefault();
-                    Say(nearest != null && player.Pickup(nearest.gameObject, true, false) ? "Picked up " + nearest.name : "Nothing picked up");
+                    string picked = nearest != null ? nearest.name : "";
+                    Say(nearest != null && player.Pickup(nearest.gameObject, true, false) ? "Picked up " + picked : "Nothing picked up");
                     break;
                 case "move":
                     Vector2i to = new Vector2i(int.Parse(w[2]), int.Parse(w[3]));
