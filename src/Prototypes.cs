@@ -95,7 +95,7 @@ namespace soldavex.ValheimMods
 
                     }
 
-                    AddTrail(prefab);         
+                    AddTrail(prefab, Cfg.forceSimpleTrail.Value);         
 
                     //Not going to serialize the clone to the world
                     prefab.SetActive(false);

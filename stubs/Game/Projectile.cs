@@ -108,7 +108,7 @@ public class Projectile : MonoBehaviour
         if (m_respawnItemOnHit && m_spawnItem != null && m_spawnItem.m_dropPrefab != null)
         {
             Vector3 ground = new Vector3(hitPoint.x, 0f, hitPoint.z);
-            m_spawnItem.m_dropPrefab.GetComponent<ItemDrop>().DropItem(m_spawnItem, 1, ground, transform.rotation);
+            m_spawnItem.m_dropPrefab.GetComponent<ItemDrop>().DropItem(m_spawnItem, 0, ground, transform.rotation);
         }
         ZNetScene.instance.Destroy(gameObject);
     }
