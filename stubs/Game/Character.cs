@@ -68,6 +68,12 @@ public class Character : MonoBehaviour, IDestructible
 
     public virtual void Message(MessageHud.MessageType type, string msg, int amount = 0, Sprite icon = null) { }
 
+    /// <summary>The network's damage entry point: applies the hit.</summary>
+    private void RPC_Damage(long sender, HitData hit)
+    {
+        Damage(hit);
+    }
+
     /// <summary>Takes the hit's damage from the health and reports it.</summary>
     public void Damage(HitData hit)
     {
