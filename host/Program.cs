@@ -158,7 +158,7 @@ public static class HostProgram
                     break;
                 case "pickup":
                     ItemDrop nearest = UnityEngine.Object.FindObjectsOfType<ItemDrop>().OrderBy(d => Vector3.Distance(d.transform.position, player.transform.position)).FirstOrDefault();
-                    string picked = nearest != null ? nearest.name : "";
+                    string picked = nearest?.m_itemData.m_dropPrefab?.name;
                     Say(nearest != null && player.Pickup(nearest.gameObject, true, false) ? "Picked up " + picked : "Nothing picked up");
                     break;
                 case "move":
