@@ -44,7 +44,8 @@ namespace soldavex.ValheimMods
             }
             else
             {
-                attack = SpearBronze.secondaryAttack.Clone();
+                attack.m_attackAnimation = SpearBronze.secondaryAttack.m_attackAnimation;
+                Traverse.Create(attack).Field("m_animEvent").SetValue(SpearBronze.secondaryAnimationEvent);
             }
         }
 
