@@ -90,6 +90,7 @@ public class Attack
         if (m_attackType == AttackType.Projectile) ProjectileAttackTriggered();
         else DoMeleeAttack();
         m_weapon.m_shared.m_triggerEffect.Create(m_character.transform.position, m_character.transform.rotation, m_character.transform);
+        if (m_consumeItem) ConsumeItem();
     }
 
     public void Stop()
@@ -159,7 +160,6 @@ public class Attack
             m_weapon.m_lastProjectile = go;
             go.GetComponent<Projectile>().Setup(m_character, dir * m_projectileVel, m_attackHitNoise, hitData, m_weapon, null);
         }
-        if (m_consumeItem) ConsumeItem();
     }
 
     /// <summary>Takes one from the weapon's stack, or unequips and removes the last one.</summary>
