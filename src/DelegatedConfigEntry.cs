@@ -91,9 +91,9 @@ namespace soldavex.ValheimMods
         void ServerConfiguration.ISyncedEntry.SetServerValue(string serialized)
         {
             T before = Value;
-            serverValue = (T)TomlTypeConverter.ConvertToValue(serialized, typeof(T));
-            hasServerValue = true;
-            if (!Equals(before, serverValue)) RunHandler(configEntry, new SettingChangedEventArgs(configEntry));
+            hasServerValue = serialized != null;
+            if (hasServerValue) serverValue = (T)TomlTypeConverter.ConvertToValue(serialized, typeof(T));
+            if (!Equals(before, Value)) RunHandler(configEntry, new SettingChangedEventArgs(configEntry));
         }
     }
 }

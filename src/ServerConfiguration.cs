@@ -8,7 +8,7 @@ namespace soldavex.ValheimMods
     /// <summary>
     /// Keeps the synced settings the same on a server and its clients: a server sends each client
     /// that connects the values of the synced entries, and a client puts the received values in
-    /// force on those entries, leaving its own file alone.
+    /// force on those entries, leaving its own file alone, until it disconnects.
     /// </summary>
     public class ServerConfiguration
     {
@@ -18,6 +18,7 @@ namespace soldavex.ValheimMods
             string Section { get; }
             string Name { get; }
             string LocalValue { get; }
+            /// <summary>Puts the server's value in force; null gives the local value back.</summary>
             void SetServerValue(string serialized);
         }
 
@@ -71,6 +72,15 @@ namespace soldavex.ValheimMods
                 syncedEntries.Find(x => x.Section == section && x.Name == name)?.SetServerValue(value);
             }
             Logging.GetLogger().Info($"Using {count} synced settings from the server");
+        }
+
+        [HarmonyPatch(typeof(ZNet), "Disconnect")]
+        private static class ZNet_Disconnect_Patch
+        {
+            private static void Postfix(ZNet __instance)
+            {
+                if (!__instance.IsServer()) Instance.syncedEntries.ForEach(x => x.SetServerValue(null));
+            }
         }
 
         [HarmonyPatch(typeof(ZNet), "OnNewConnection")]

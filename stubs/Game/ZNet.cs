@@ -21,7 +21,8 @@ public class ZRpc
         m_stream = client.GetStream();
     }
 
-    public bool IsConnected() { return m_client.Connected; }
+    /// <summary>False once the other side has closed the connection.</summary>
+    public bool IsConnected() { return m_client.Connected && !(m_client.Client.Poll(0, SelectMode.SelectRead) && m_client.Available == 0); }
 
     /// <summary>Registers a function the other side can call with one package.</summary>
     public void Register<T>(string name, Action<ZRpc, T> function) where T : ZPackage
@@ -122,7 +123,15 @@ public class ZNet : MonoBehaviour
     public void Connect(string host, int port)
     {
         TcpClient client = new TcpClient();
-        client.Connect(host, port);
+        try
+        {
+            client.Connect(host, port);
+        }
+        catch (SocketException e)
+        {
+            Debug.Log($"Connection to {host}:{port} failed: {e.Message}");
+            return;
+        }
         Debug.Log($"Connected to {host}:{port}");
         OnNewConnection(new ZNetPeer(new ZRpc(client), m_nextUid++));
     }
@@ -133,7 +142,19 @@ public class ZNet : MonoBehaviour
         {
             OnNewConnection(new ZNetPeer(new ZRpc(m_listener.AcceptTcpClient()), m_nextUid++));
         }
-        foreach (ZNetPeer peer in m_peers.ToArray()) peer.m_rpc.Update();
+        foreach (ZNetPeer peer in m_peers.ToArray())
+        {
+            if (peer.m_rpc.IsConnected()) peer.m_rpc.Update();
+            else Disconnect(peer);
+        }
+    }
+
+    /// <summary>Closes the connection to a peer.</summary>
+    public void Disconnect(ZNetPeer peer)
+    {
+        peer.m_rpc.Dispose();
+        m_peers.Remove(peer);
+        Debug.Log($"Disconnected, peer {peer.m_uid}");
     }
 
     private void OnNewConnection(ZNetPeer peer)

@@ -23,7 +23,7 @@ namespace MaxAxe.Tests
             Assert.DoesNotContain("Exception", game.StartOutput);
             string id = game.Plugin.Info.Metadata.GUID;
             var patched = Harmony.GetAllPatchedMethods().Where(m => Harmony.GetPatchInfo(m).Owners.Contains(id)).ToList();
-            Assert.Equal(42, patched.Count);
+            Assert.Equal(43, patched.Count);
 
             string cfg = File.ReadAllText(Path.Combine(game.WorkDir, "BepInEx", "config", id + ".cfg"));
             Assert.Equal(34, game.Plugin.Config.Count());
