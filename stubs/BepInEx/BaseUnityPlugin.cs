@@ -53,7 +53,7 @@ namespace BepInEx
             {
                 throw new InvalidOperationException("Plugin type " + type.FullName + " has no [BepInPlugin] attribute.");
             }
-            return new PluginInfo { Metadata = metadata, Location = type.Assembly.Location, Instance = this };
+            return new PluginInfo { Metadata = metadata };
         }
 
         private ConfigFile CreateConfig()

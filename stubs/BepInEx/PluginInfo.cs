@@ -6,11 +6,6 @@ namespace BepInEx
         /// <summary>The plugin's [BepInPlugin] attribute.</summary>
         public BepInPlugin Metadata { get; internal set; }
 
-        /// <summary>Path of the dll the plugin type was loaded from.</summary>
-        public string Location { get; internal set; }
-
-        public BaseUnityPlugin Instance { get; internal set; }
-
         public override string ToString()
         {
             return Metadata == null ? "PluginInfo" : Metadata.Name + " " + Metadata.Version;

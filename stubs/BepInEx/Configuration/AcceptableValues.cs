@@ -1,6 +1,5 @@
 // Stand-in for the BepInEx mod loader: the limits a setting's value can be held to.
 using System;
-using System.Linq;
 
 namespace BepInEx.Configuration
 {
@@ -16,8 +15,6 @@ namespace BepInEx.Configuration
 
         /// <summary>Returns the value itself when it is acceptable, else the nearest acceptable value.</summary>
         public abstract object Clamp(object value);
-
-        public abstract bool IsValid(object value);
 
         /// <summary>The comment line written above the setting in the file.</summary>
         public abstract string ToDescriptionString();
@@ -59,44 +56,9 @@ namespace BepInEx.Configuration
             return value;
         }
 
-        public override bool IsValid(object value)
-        {
-            return value is T && MinValue.CompareTo(value) <= 0 && MaxValue.CompareTo(value) >= 0;
-        }
-
         public override string ToDescriptionString()
         {
             return "# Acceptable value range: From " + Format(MinValue) + " to " + Format(MaxValue);
-        }
-    }
-
-    public class AcceptableValueList<T> : AcceptableValueBase where T : IEquatable<T>
-    {
-        public AcceptableValueList(params T[] acceptableValues) : base(typeof(T))
-        {
-            if (acceptableValues == null || acceptableValues.Length == 0)
-            {
-                throw new ArgumentException("The list needs at least one value.", nameof(acceptableValues));
-            }
-            AcceptableValues = acceptableValues;
-        }
-
-        public virtual T[] AcceptableValues { get; }
-
-        /// <summary>Values not in the list become the first listed value.</summary>
-        public override object Clamp(object value)
-        {
-            return IsValid(value) ? value : AcceptableValues[0];
-        }
-
-        public override bool IsValid(object value)
-        {
-            return value is T t && AcceptableValues.Any(x => x.Equals(t));
-        }
-
-        public override string ToDescriptionString()
-        {
-            return "# Acceptable values: " + string.Join(", ", AcceptableValues.Select(x => Format(x)));
         }
     }
 }

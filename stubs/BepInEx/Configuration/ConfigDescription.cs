@@ -1,6 +1,4 @@
-// Stand-in for the BepInEx mod loader: the description, allowed values and free-form tags of a setting.
-using System;
-
+// Stand-in for the BepInEx mod loader: the description and allowed values of a setting.
 namespace BepInEx.Configuration
 {
     public class ConfigDescription
@@ -9,7 +7,6 @@ namespace BepInEx.Configuration
         {
             Description = description ?? "";
             AcceptableValues = acceptableValues;
-            Tags = tags ?? Array.Empty<object>();
         }
 
         public static ConfigDescription Empty { get; } = new ConfigDescription("", null);
@@ -18,8 +15,5 @@ namespace BepInEx.Configuration
 
         /// <summary>Limits the values the setting accepts, or null for no limit.</summary>
         public AcceptableValueBase AcceptableValues { get; }
-
-        /// <summary>Objects for other tools, such as a configuration manager's display hints.</summary>
-        public object[] Tags { get; }
     }
 }

@@ -17,11 +17,6 @@ namespace BepInEx.Configuration
         /// <summary>Raised after the value changed; the sender is this entry.</summary>
         public event EventHandler SettingChanged;
 
-        public new T DefaultValue
-        {
-            get { return (T)base.DefaultValue; }
-        }
-
         /// <summary>Setting a different value clamps it, raises the change events and saves the file.</summary>
         public T Value
         {

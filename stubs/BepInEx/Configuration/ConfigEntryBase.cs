@@ -83,7 +83,7 @@ namespace BepInEx.Configuration
             return Description.AcceptableValues != null ? Description.AcceptableValues.Clamp(value) : value;
         }
 
-        /// <summary>Raises the entry's event, then the file's, then saves the file when it saves on every set.</summary>
+        /// <summary>Raises the entry's event, then saves the file when it saves on every set.</summary>
         internal abstract void OnSettingChanged();
     }
 }

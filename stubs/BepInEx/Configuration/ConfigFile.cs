@@ -15,10 +15,6 @@ namespace BepInEx.Configuration
         private readonly BepInPlugin ownerMetadata;
         private bool reloading;
 
-        public ConfigFile(string configPath, bool saveOnInit) : this(configPath, saveOnInit, null)
-        {
-        }
-
         /// <summary>Reads the file when it exists, and writes it straight away when saveOnInit is true.</summary>
         public ConfigFile(string configPath, bool saveOnInit, BepInPlugin ownerMetadata)
         {
@@ -41,42 +37,14 @@ namespace BepInEx.Configuration
             }
         }
 
-        /// <summary>Raised after any bound entry's value changed; the sender is this file.</summary>
-        public event EventHandler<SettingChangedEventArgs> SettingChanged;
-
-        /// <summary>Raised after Reload has applied the file's values.</summary>
-        public event EventHandler ConfigReloaded;
-
         public string ConfigFilePath { get; }
 
         /// <summary>When true, binding and every value change write the file.</summary>
-        public bool SaveOnConfigSet { get; set; } = true;
-
-        public ICollection<ConfigDefinition> Keys
-        {
-            get { return entries.Keys.ToList(); }
-        }
-
-        public ConfigEntryBase this[ConfigDefinition key]
-        {
-            get { return entries[key]; }
-        }
+        public bool SaveOnConfigSet { get; } = true;
 
         public ConfigEntryBase this[string section, string key]
         {
             get { return entries[new ConfigDefinition(section, key)]; }
-        }
-
-        public bool ContainsKey(ConfigDefinition key)
-        {
-            return entries.ContainsKey(key);
-        }
-
-        public bool TryGetEntry<T>(string section, string key, out ConfigEntry<T> entry)
-        {
-            entries.TryGetValue(new ConfigDefinition(section, key), out ConfigEntryBase found);
-            entry = found as ConfigEntry<T>;
-            return entry != null;
         }
 
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, ConfigDescription configDescription = null)
@@ -169,7 +137,7 @@ namespace BepInEx.Configuration
 
         /// <summary>
         /// Re-reads the file: bound entries take the file's values (raising their change events), other
-        /// values are kept unbound, then ConfigReloaded is raised. The file is not rewritten meanwhile.
+        /// values are kept unbound. The file is not rewritten meanwhile.
         /// </summary>
         public void Reload()
         {
@@ -196,7 +164,6 @@ namespace BepInEx.Configuration
             {
                 reloading = false;
             }
-            ConfigReloaded?.Invoke(this, EventArgs.Empty);
         }
 
         public IEnumerator<KeyValuePair<ConfigDefinition, ConfigEntryBase>> GetEnumerator()
@@ -211,7 +178,6 @@ namespace BepInEx.Configuration
 
         internal void OnSettingChanged(ConfigEntryBase entry)
         {
-            SettingChanged?.Invoke(this, new SettingChangedEventArgs(entry));
             if (SaveOnConfigSet && !reloading)
             {
                 Save();

@@ -63,24 +63,6 @@ namespace BepInEx.Configuration
             return new KeyboardShortcut(parsed[0], parsed.Skip(1).ToArray());
         }
 
-        /// <summary>True on the frame the main key went down while every modifier is held.</summary>
-        public bool IsDown()
-        {
-            return MainKey != KeyCode.None && Input.GetKeyDown(MainKey) && ModifiersHeld();
-        }
-
-        /// <summary>True while the main key and every modifier are held.</summary>
-        public bool IsPressed()
-        {
-            return MainKey != KeyCode.None && Input.GetKey(MainKey) && ModifiersHeld();
-        }
-
-        /// <summary>True on the frame the main key went up while every modifier is held.</summary>
-        public bool IsUp()
-        {
-            return MainKey != KeyCode.None && Input.GetKeyUp(MainKey) && ModifiersHeld();
-        }
-
         public bool Equals(KeyboardShortcut other)
         {
             return MainKey == other.MainKey && Modifiers.OrderBy(x => x).SequenceEqual(other.Modifiers.OrderBy(x => x));
@@ -104,11 +86,6 @@ namespace BepInEx.Configuration
         public override string ToString()
         {
             return Serialize();
-        }
-
-        private bool ModifiersHeld()
-        {
-            return Modifiers.All(x => Input.GetKey(x));
         }
     }
 }

@@ -9,7 +9,7 @@ namespace BepInEx.Configuration
     public static class TomlTypeConverter
     {
         /// <summary>
-        /// True for string, bool, the numeric primitives and decimal, any enum (KeyCode included),
+        /// True for string, bool, int, any enum (KeyCode included),
         /// Color and KeyboardShortcut.
         /// </summary>
         public static bool CanConvert(Type type)
@@ -103,23 +103,7 @@ namespace BepInEx.Configuration
 
         private static bool IsNumber(Type type)
         {
-            switch (Type.GetTypeCode(type))
-            {
-                case TypeCode.SByte:
-                case TypeCode.Byte:
-                case TypeCode.Int16:
-                case TypeCode.UInt16:
-                case TypeCode.Int32:
-                case TypeCode.UInt32:
-                case TypeCode.Int64:
-                case TypeCode.UInt64:
-                case TypeCode.Single:
-                case TypeCode.Double:
-                case TypeCode.Decimal:
-                    return true;
-                default:
-                    return false;
-            }
+            return type == typeof(int);
         }
 
         private static void CheckSupported(Type valueType)

@@ -102,8 +102,6 @@ namespace UnityEngine
         {
             var go = new GameObject(source.m_Name, source.m_Transform.GetType(), true);
             go.m_ActiveSelf = source.m_ActiveSelf;
-            go.m_Layer = source.m_Layer;
-            go.m_Tag = source.m_Tag;
             map[source] = go;
 
             Transform st = source.m_Transform;

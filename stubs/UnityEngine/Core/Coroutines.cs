@@ -16,7 +16,6 @@ namespace UnityEngine
         internal bool m_Done;
         private int m_YieldFrame;
         private float m_ResumeTime = float.NegativeInfinity;
-        private CustomYieldInstruction m_Custom;
         private Coroutine m_WaitingFor;
         private readonly List<Coroutine> m_Waiters = new List<Coroutine>();
 
@@ -32,10 +31,6 @@ namespace UnityEngine
             if (m_Done || m_WaitingFor != null || Time.frameCount <= m_YieldFrame)
             {
                 return false;
-            }
-            if (m_Custom != null)
-            {
-                return !m_Custom.keepWaiting;
             }
             return Time.time + 1e-4f >= m_ResumeTime;
         }
@@ -77,18 +72,11 @@ namespace UnityEngine
         {
             m_YieldFrame = Time.frameCount;
             m_ResumeTime = float.NegativeInfinity;
-            m_Custom = null;
             m_WaitingFor = null;
             switch (instruction)
             {
                 case WaitForSeconds w:
                     m_ResumeTime = Time.time + w.m_Seconds;
-                    break;
-                case WaitForSecondsRealtime r:
-                    m_ResumeTime = Time.time + r.waitTime;
-                    break;
-                case CustomYieldInstruction custom:
-                    m_Custom = custom;
                     break;
                 case Coroutine other:
                     WaitFor(other);
@@ -136,88 +124,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds)
         {
             m_Seconds = seconds;
-        }
-    }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-
-        public object Current
-        {
-            get { return null; }
-        }
-
-        public bool MoveNext()
-        {
-            return keepWaiting;
-        }
-
-        public virtual void Reset()
-        {
-        }
-    }
-
-    // Waits on game time here (there is no separate real clock in the stand-in).
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private float m_Deadline = -1f;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            waitTime = time;
-        }
-
-        public float waitTime { get; set; }
-
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (m_Deadline < 0f)
-                {
-                    m_Deadline = Time.realtimeSinceStartup + waitTime;
-                }
-                return Time.realtimeSinceStartup < m_Deadline;
-            }
-        }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !m_Predicate(); }
-        }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return m_Predicate(); }
         }
     }
 }

@@ -14,16 +14,7 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         private static readonly List<Object> s_PendingDestroy = new List<Object>();
-        private static readonly List<Delayed> s_Delayed = new List<Delayed>();
         private static bool s_InStep;
-
-        private sealed class Delayed
-        {
-            public float Due;
-            public Object Target;
-            public MonoBehaviour Owner;
-            public string Method;
-        }
 
         // Stand-in only: turns an inactive object into a prefab asset, as the game's content is: active,
         // yet never awake, updated or found; its clones are live objects.
@@ -108,22 +99,6 @@ namespace UnityEngine
                         Messages.Send(mb, "LateUpdate");
                     }
                 }
-                foreach (Delayed d in s_Delayed.ToArray())
-                {
-                    if (d.Due > Time.time + 1e-4f || !s_Delayed.Contains(d))
-                    {
-                        continue;
-                    }
-                    s_Delayed.Remove(d);
-                    if (d.Owner is null)
-                    {
-                        RequestDestroy(d.Target);
-                    }
-                    else if (!d.Owner.m_Destroyed && !d.Owner.m_PendingDestroy)
-                    {
-                        Messages.Send(d.Owner, d.Method, true);
-                    }
-                }
                 FlushDestroys();
             }
             finally
@@ -133,20 +108,9 @@ namespace UnityEngine
             }
         }
 
-        // Steps round(seconds / 0.02) frames.
-        public static void Run(float seconds)
-        {
-            int frames = (int)Math.Round(seconds / FrameTime);
-            for (int i = 0; i < frames; i++)
-            {
-                Step();
-            }
-        }
-
         // Destroys every live object (running OnDisable/OnDestroy); used when the host quits.
         public static void Shutdown()
         {
-            s_Delayed.Clear();
             FlushDestroys();
             foreach (GameObject go in s_Live.ToArray())
             {
@@ -268,15 +232,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void ScheduleDestroy(Object obj, float delay)
-        {
-            if (obj is null || obj.m_Destroyed)
-            {
-                return;
-            }
-            s_Delayed.Add(new Delayed { Due = Time.time + delay, Target = obj });
-        }
-
         private static void FlushDestroys()
         {
             while (s_PendingDestroy.Count > 0)
@@ -319,7 +274,6 @@ namespace UnityEngine
                         Messages.Send(mb, "OnDestroy");
                     }
                     StopCoroutinesOf(mb);
-                    CancelInvokes(mb);
                     s_Behaviours.Remove(mb);
                 }
                 c.m_Destroyed = true;
@@ -380,7 +334,6 @@ namespace UnityEngine
                     if (c is MonoBehaviour mb)
                     {
                         StopCoroutinesOf(mb);
-                        CancelInvokes(mb);
                         s_Behaviours.Remove(mb);
                     }
                 }
@@ -400,7 +353,7 @@ namespace UnityEngine
             }
         }
 
-        // Coroutines and Invoke -------------------------------------------------------
+        // Coroutines -------------------------------------------------------------------
 
         internal static void StopCoroutinesOf(MonoBehaviour mb)
         {
@@ -411,16 +364,6 @@ namespace UnityEngine
                     c.Stop();
                 }
             }
-        }
-
-        internal static void ScheduleInvoke(MonoBehaviour owner, string method, float delay)
-        {
-            s_Delayed.Add(new Delayed { Due = Time.time + delay, Owner = owner, Method = method });
-        }
-
-        internal static void CancelInvokes(MonoBehaviour owner)
-        {
-            s_Delayed.RemoveAll(d => ReferenceEquals(d.Owner, owner));
         }
     }
 
@@ -444,15 +387,11 @@ namespace UnityEngine
             return found;
         }
 
-        internal static void Send(Object target, string name, bool warnIfMissing = false)
+        internal static void Send(Object target, string name)
         {
             MethodInfo method = Find(target.GetType(), name);
             if (method == null)
             {
-                if (warnIfMissing)
-                {
-                    Debug.LogError("Trying to Invoke method: " + target.GetType().Name + "." + name + " couldn't be called.");
-                }
                 return;
             }
             try

@@ -9,29 +9,9 @@ namespace UnityEngine
         internal readonly List<Component> m_Components = new List<Component>();
         internal Transform m_Transform;
         internal bool m_ActiveSelf = true;
-        internal int m_Layer;
-        internal string m_Tag = "Untagged";
-
-        public GameObject()
-            : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
             : this(name, typeof(Transform), true)
         {
-        }
-
-        public GameObject(string name, params Type[] components)
-            : this(name, typeof(Transform), true)
-        {
-            if (components != null)
-            {
-                foreach (Type t in components)
-                {
-                    AddComponent(t);
-                }
-            }
         }
 
         // Creates the object with its transform, registered as live, without running any message.
@@ -80,18 +60,6 @@ namespace UnityEngine
                 }
                 return true;
             }
-        }
-
-        public int layer
-        {
-            get { return m_Layer; }
-            set { m_Layer = value; }
-        }
-
-        public string tag
-        {
-            get { return m_Tag; }
-            set { m_Tag = value; }
         }
 
         public void SetActive(bool value)
@@ -143,7 +111,7 @@ namespace UnityEngine
             return c;
         }
 
-        // A RectTransform (or other Transform subtype) takes the place of the plain Transform.
+        // A Transform subtype takes the place of the plain Transform.
         private Transform ReplaceTransform(Type type)
         {
             Transform old = m_Transform;
@@ -202,12 +170,6 @@ namespace UnityEngine
         public bool TryGetComponent<T>(out T component)
         {
             component = GetComponent<T>();
-            return component != null;
-        }
-
-        public bool TryGetComponent(Type type, out Component component)
-        {
-            component = GetComponent(type);
             return component != null;
         }
 
@@ -292,18 +254,6 @@ namespace UnityEngine
                 }
             }
             return default(T);
-        }
-
-        public static GameObject Find(string name)
-        {
-            foreach (GameObject go in EngineLoop.s_Live)
-            {
-                if (!go.m_Destroyed && go.m_Name == name && go.activeInHierarchy)
-                {
-                    return go;
-                }
-            }
-            return null;
         }
     }
 }

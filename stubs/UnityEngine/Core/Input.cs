@@ -34,30 +34,5 @@ namespace UnityEngine
         {
             return !s_Held.Contains(key) && s_Previous.Contains(key);
         }
-
-        public static bool anyKey
-        {
-            get { return s_Held.Count > 0; }
-        }
-
-        public static float GetAxis(string axisName)
-        {
-            return 0f;
-        }
-
-        public static bool GetMouseButton(int button)
-        {
-            return GetKey(KeyCode.Mouse0 + button);
-        }
-
-        public static bool GetMouseButtonDown(int button)
-        {
-            return GetKeyDown(KeyCode.Mouse0 + button);
-        }
-
-        public static bool GetMouseButtonUp(int button)
-        {
-            return GetKeyUp(KeyCode.Mouse0 + button);
-        }
     }
 }

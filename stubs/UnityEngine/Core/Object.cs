@@ -52,11 +52,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetInstanceID()
-        {
-            return m_InstanceID;
-        }
-
         // Hook for engine types that must not share mutable state with the original after Instantiate.
         internal virtual void OnCloned()
         {
@@ -122,16 +117,6 @@ namespace UnityEngine
 
         // Instantiate -------------------------------------------------------------------
 
-        public static Object Instantiate(Object original)
-        {
-            return Cloner.Clone(original, null, false, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.Clone(original, null, false, true, position, rotation);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Cloner.Clone(original, null, false, false, Vector3.zero, Quaternion.identity);
@@ -142,19 +127,9 @@ namespace UnityEngine
             return (T)Cloner.Clone(original, null, false, true, position, rotation);
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Cloner.Clone(original, parent, true, true, position, rotation);
-        }
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             return (T)Cloner.Clone(original, parent, false, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Cloner.Clone(original, parent, worldPositionStays, false, Vector3.zero, Quaternion.identity);
         }
 
         // Destroy -----------------------------------------------------------------------
@@ -162,18 +137,6 @@ namespace UnityEngine
         public static void Destroy(Object obj)
         {
             EngineLoop.RequestDestroy(obj);
-        }
-
-        public static void Destroy(Object obj, float t)
-        {
-            if (t <= 0f)
-            {
-                EngineLoop.RequestDestroy(obj);
-            }
-            else
-            {
-                EngineLoop.ScheduleDestroy(obj, t);
-            }
         }
 
         public static void DestroyImmediate(Object obj)

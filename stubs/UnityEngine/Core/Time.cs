@@ -11,22 +11,9 @@ namespace UnityEngine
 
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
-        public static float fixedTime
-        {
-            get { return time; }
-        }
-
         public static int frameCount
         {
             get { return s_FrameCount; }
-        }
-
-        public static float timeScale { get; set; } = 1f;
-
-        // Simulated: the stand-in has no separate real clock.
-        public static float realtimeSinceStartup
-        {
-            get { return time; }
         }
 
         internal static void Advance(float step)

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Transform, RectTransform and Space.
+// Stand-in for the Unity engine (UnityEngine): Transform and Space.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -70,19 +70,11 @@ namespace UnityEngine
         public Vector3 eulerAngles
         {
             get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return m_LocalRotation.eulerAngles; }
-            set { m_LocalRotation = Quaternion.Euler(value); }
         }
 
         public Vector3 forward
         {
             get { return rotation * Vector3.forward; }
-            set { rotation = Quaternion.LookRotation(value); }
         }
 
         public Vector3 up
@@ -99,11 +91,6 @@ namespace UnityEngine
         {
             get { return m_Parent; }
             set { SetParent(value, true); }
-        }
-
-        public void SetParent(Transform p)
-        {
-            SetParent(p, true);
         }
 
         public void SetParent(Transform p, bool worldPositionStays)
@@ -192,11 +179,6 @@ namespace UnityEngine
             get { return m_Children.Count; }
         }
 
-        public Transform GetChild(int index)
-        {
-            return m_Children[index];
-        }
-
         public Transform Find(string n)
         {
             if (n == null)
@@ -237,36 +219,6 @@ namespace UnityEngine
             }
         }
 
-        public void SetAsFirstSibling()
-        {
-            if (m_Parent != null)
-            {
-                m_Parent.m_Children.Remove(this);
-                m_Parent.m_Children.Insert(0, this);
-            }
-        }
-
-        public int GetSiblingIndex()
-        {
-            if (m_Parent != null)
-            {
-                return m_Parent.m_Children.IndexOf(this);
-            }
-            int index = 0;
-            foreach (GameObject go in EngineLoop.s_Live)
-            {
-                if (ReferenceEquals(go, m_GameObject))
-                {
-                    return index;
-                }
-                if (!go.m_Destroyed && go.m_Transform.m_Parent == null)
-                {
-                    index++;
-                }
-            }
-            return 0;
-        }
-
         public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
         {
             Quaternion q = Quaternion.Euler(eulers);
@@ -280,35 +232,15 @@ namespace UnityEngine
             }
         }
 
-        public void Rotate(float xAngle, float yAngle, float zAngle)
-        {
-            Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
-        }
-
-        public void Rotate(Vector3 axis, float angle)
-        {
-            Rotate(axis, angle, Space.Self);
-        }
-
         public void Rotate(Vector3 axis, float angle, Space relativeTo)
         {
             Quaternion q = Quaternion.AngleAxis(angle, axis);
             rotation = relativeTo == Space.Self ? rotation * q : q * rotation;
         }
 
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position, Vector3.up);
-        }
-
         public void LookAt(Transform target, Vector3 worldUp)
         {
             LookAt(target.position, worldUp);
-        }
-
-        public void LookAt(Vector3 worldPosition)
-        {
-            LookAt(worldPosition, Vector3.up);
         }
 
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
@@ -333,31 +265,9 @@ namespace UnityEngine
             return new Vector3(Div(v.x, m_LocalScale.x), Div(v.y, m_LocalScale.y), Div(v.z, m_LocalScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 direction)
-        {
-            return rotation * direction;
-        }
-
         public IEnumerator GetEnumerator()
         {
             return m_Children.ToArray().GetEnumerator();
-        }
-    }
-
-    public sealed class RectTransform : Transform
-    {
-        public Vector2 sizeDelta { get; set; }
-
-        public Vector2 anchoredPosition { get; set; }
-
-        internal override void CopyLocalFrom(Transform other)
-        {
-            base.CopyLocalFrom(other);
-            if (other is RectTransform r)
-            {
-                sizeDelta = r.sizeDelta;
-                anchoredPosition = r.anchoredPosition;
-            }
         }
     }
 }

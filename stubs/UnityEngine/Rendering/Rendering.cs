@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): renderers, materials, meshes and sprites (data only, nothing is drawn).
+// Stand-in for the Unity engine (UnityEngine): renderers, materials and sprites (data only, nothing is drawn).
 using UnityEngine.Rendering;
 
 namespace UnityEngine.Rendering
@@ -7,8 +7,6 @@ namespace UnityEngine.Rendering
     {
         Off = 0,
         On = 1,
-        TwoSided = 2,
-        ShadowsOnly = 3,
     }
 }
 
@@ -16,21 +14,12 @@ namespace UnityEngine
 {
     public class Shader : Object
     {
-        public static Shader Find(string name)
-        {
-            return new Shader { name = name };
-        }
     }
 
     public class Material : Object
     {
         public Material()
         {
-        }
-
-        public Material(Shader shader)
-        {
-            this.shader = shader;
         }
 
         public Material(Material source)
@@ -48,10 +37,6 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
     }
 
-    public class Mesh : Object
-    {
-    }
-
     public class Sprite : Object
     {
     }
@@ -67,19 +52,9 @@ namespace UnityEngine
 
         public bool allowOcclusionWhenDynamic { get; set; } = true;
 
-        public Bounds bounds
-        {
-            get { return new Bounds(transform.position, transform.lossyScale); }
-        }
-
         public Material sharedMaterial
         {
             get { return m_SharedMaterials.Length > 0 ? m_SharedMaterials[0] : null; }
-            set
-            {
-                m_SharedMaterials = new[] { value };
-                m_Instanced = false;
-            }
         }
 
         // Lazily creates this renderer's own copy of its shared material, as Unity does.
@@ -104,38 +79,6 @@ namespace UnityEngine
                 }
                 return m_SharedMaterials[0];
             }
-            set
-            {
-                sharedMaterial = value;
-                m_Instanced = true;
-            }
-        }
-
-        public Material[] materials
-        {
-            get
-            {
-                if (m_SharedMaterials.Length == 0)
-                {
-                    return new[] { material };
-                }
-                if (!m_Instanced)
-                {
-                    var own = new Material[m_SharedMaterials.Length];
-                    for (int i = 0; i < own.Length; i++)
-                    {
-                        own[i] = m_SharedMaterials[i] != null ? new Material(m_SharedMaterials[i]) : null;
-                    }
-                    m_SharedMaterials = own;
-                    m_Instanced = true;
-                }
-                return (Material[])m_SharedMaterials.Clone();
-            }
-            set
-            {
-                m_SharedMaterials = value == null ? new Material[0] : (Material[])value.Clone();
-                m_Instanced = true;
-            }
         }
 
         internal override void OnCloned()
@@ -145,10 +88,6 @@ namespace UnityEngine
     }
 
     public class MeshRenderer : Renderer
-    {
-    }
-
-    public class SkinnedMeshRenderer : Renderer
     {
     }
 
@@ -163,59 +102,5 @@ namespace UnityEngine
         public float time { get; set; } = 5f;
 
         public float minVertexDistance { get; set; } = 0.1f;
-
-        public float widthMultiplier { get; set; } = 1f;
-
-        public void Clear()
-        {
-        }
-    }
-
-    public class MeshFilter : Component
-    {
-        private Mesh m_Mesh;
-
-        public Mesh sharedMesh
-        {
-            get { return m_Mesh; }
-            set { m_Mesh = value; }
-        }
-
-        public Mesh mesh
-        {
-            get
-            {
-                if (m_Mesh == null)
-                {
-                    m_Mesh = new Mesh();
-                }
-                return m_Mesh;
-            }
-            set { m_Mesh = value; }
-        }
-    }
-
-    public class ParticleSystem : Component
-    {
-        public bool isPlaying { get; private set; }
-
-        public void Play()
-        {
-            isPlaying = true;
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
-        }
-    }
-
-    public class Light : Behaviour
-    {
-        public float intensity { get; set; } = 1f;
-
-        public float range { get; set; } = 10f;
-
-        public Color color { get; set; } = Color.white;
     }
 }
