@@ -25,12 +25,10 @@ namespace soldavex.ValheimMods
         public static ServerConfiguration Instance { get; } = new ServerConfiguration();
 
         private readonly List<ISyncedEntry> syncedEntries = new List<ISyncedEntry>();
-        private ConfigFile config = null;
         private string rpcName = null;
 
         public void Setup(ConfigFile config, BaseUnityPlugin plugin)
         {
-            this.config = config;
             rpcName = plugin.Info.Metadata.GUID + ".ConfigSync";
         }
 

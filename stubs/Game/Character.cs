@@ -128,12 +128,6 @@ public class SEMan
         m_nview = nview;
     }
 
-    public void AddStatusEffect(StatusEffect statusEffect)
-    {
-        statusEffect.Setup(m_character);
-        m_statusEffects.Add(statusEffect);
-    }
-
     /// <summary>Lets the active status effects change an outgoing hit.</summary>
     public void ModifyAttack(Skills.SkillType skill, ref HitData hitData)
     {

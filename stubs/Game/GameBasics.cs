@@ -50,7 +50,6 @@ public struct ZDOID : IEquatable<ZDOID>
         ID = id;
     }
 
-    public bool IsNone() { return UserID == 0 && ID == 0; }
     public bool Equals(ZDOID other) { return UserID == other.UserID && ID == other.ID; }
     public override bool Equals(object obj) { return obj is ZDOID other && Equals(other); }
     public override int GetHashCode() { return UserID.GetHashCode() ^ ID.GetHashCode(); }
@@ -126,6 +125,5 @@ public class HitData
     public bool m_ranged;
 
     public HitData Clone() { return (HitData)MemberwiseClone(); }
-    public Character GetAttacker() { return m_attacker; }
     public float GetTotalDamage() { return m_damage.GetTotalDamage(); }
 }

@@ -183,11 +183,6 @@ public class Humanoid : Character
         inventory.RemoveItem(item, amount);
         return true;
     }
-
-    public void OnAttackTrigger()
-    {
-        m_currentAttack?.OnAttackTrigger();
-    }
 }
 
 public class Player : Humanoid

@@ -174,13 +174,6 @@ public class Inventory
         }
     }
 
-    public int CountItems(string name)
-    {
-        int count = 0;
-        foreach (ItemDrop.ItemData item in m_inventory) if (item.m_shared.m_name == name) count += item.m_stack;
-        return count;
-    }
-
     private void Changed()
     {
     }

@@ -101,8 +101,6 @@ public class ItemDrop : MonoBehaviour
 
         public float GetBaseBlockPower() { return m_shared.m_blockPower + Mathf.Max(0, m_quality - 1) * m_shared.m_blockPowerPerLevel; }
 
-        public float GetWeight() { return m_shared.m_weight * m_stack; }
-
         public HitData.DamageTypes GetDamage()
         {
             HitData.DamageTypes damages = m_shared.m_damages;

@@ -110,8 +110,6 @@ public class VisEquipment : MonoBehaviour
 
     public GameObject GetRightItemInstance() { return m_rightItemInstance; }
 
-    public GameObject GetLeftItemInstance() { return m_leftItemInstance; }
-
     public void SetRightItem(string name) { m_rightItem = name; }
 
     public void SetLeftItem(string name, int variant)

@@ -20,15 +20,12 @@ public class ZDO
     public void Set(string name, bool value) { Set(name.GetStableHashCode(), value); }
     public void Set(string name, int value) { m_values[name.GetStableHashCode()] = value; }
     public void Set(string name, float value) { m_values[name.GetStableHashCode()] = value; }
-    public void Set(string name, string value) { m_values[name.GetStableHashCode()] = value; }
     public void Set(string name, Vector3 value) { m_values[name.GetStableHashCode()] = value; }
 
     public bool GetBool(int hash, bool defaultValue = false) { return m_values.TryGetValue(hash, out object v) && v is bool b ? b : defaultValue; }
     public bool GetBool(string name, bool defaultValue = false) { return GetBool(name.GetStableHashCode(), defaultValue); }
     public int GetInt(string name, int defaultValue = 0) { return m_values.TryGetValue(name.GetStableHashCode(), out object v) && v is int i ? i : defaultValue; }
     public float GetFloat(string name, float defaultValue = 0f) { return m_values.TryGetValue(name.GetStableHashCode(), out object v) && v is float f ? f : defaultValue; }
-    public string GetString(string name, string defaultValue = "") { return m_values.TryGetValue(name.GetStableHashCode(), out object v) && v is string s ? s : defaultValue; }
-    public Vector3 GetVec3(string name, Vector3 defaultValue) { return m_values.TryGetValue(name.GetStableHashCode(), out object v) && v is Vector3 p ? p : defaultValue; }
 }
 
 public class ZNetView : MonoBehaviour
@@ -87,7 +84,4 @@ public class ZPackage
 
     public byte[] GetArray() { m_writer.Flush(); return m_stream.ToArray(); }
 
-    public void SetPos(int pos) { m_stream.Position = pos; }
-
-    public int Size() { return (int)m_stream.Length; }
 }
