@@ -1268,6 +1268,7 @@ namespace soldavex.ValheimMods
                     item.m_shared.m_startEffect = emptyTankardEffectList;
                 }
 
+                __state.SecondaryAttack = item.m_shared.m_secondaryAttack;
                 item.m_shared.m_secondaryAttack = attack;
                 Log.Debug(string.Format("Initiating {0} secondary attack", attack.m_attackType));
 
@@ -1289,6 +1290,9 @@ namespace soldavex.ValheimMods
                 // Postfix at very low priority so the stored result overrides whatever ran in
                 // between.
                 if (__state.UseState) __result = __state.Result;
+                // The game has taken its copy of the built attack; the item's own secondary
+                // attack goes back into its shared data, which is also the prefab's.
+                if (__state.SecondaryAttack != null) ___m_rightItem.m_shared.m_secondaryAttack = __state.SecondaryAttack;
             }
         }
 
@@ -1573,8 +1577,18 @@ namespace soldavex.ValheimMods
             {
                 Log.Trace("Attack_Stop_Patch postfix");
 
-                if (!__state || ___m_character != Player.m_localPlayer) return;
+                if (___m_character != Player.m_localPlayer) return;
 
+                if (__state) RestoreInterrupted(__instance);
+
+                // Forced throw and the skill helper apply to one attack only, cleared after the
+                // interrupted-throw clean-up has read the forced flag.
+                forceThrowingAttack = false;
+                throwingSkill = null;
+            }
+
+            private static void RestoreInterrupted(Attack __instance)
+            {
                 ItemData weapon = __instance.GetWeapon();
                 if (weapon?.m_dropPrefab == null || !Prototypes.IsConfigured(weapon.m_shared?.m_name) || !IsThrow()) return;
 
@@ -1625,10 +1639,6 @@ namespace soldavex.ValheimMods
                     weapon.m_shared.m_ammoType = "mead";
                     weapon.m_shared.m_startEffect = tankardEffectList;
                 }
-
-                // Forced throw and the skill helper apply to one attack only.
-                forceThrowingAttack = false;
-                throwingSkill = null;
             }
         }
 
@@ -2131,8 +2141,7 @@ namespace soldavex.ValheimMods
                             shieldVariant = shield.m_variant;
                             __instance.EquipItem(shield, true);
                             shield.m_shared.m_itemType = ItemType.Shield;
-                            forceThrowingAttack = true;
-                            __instance.StartAttack(null, true);
+                            ForceThrow(__instance);
                         }
                     }
                 }
@@ -2144,10 +2153,20 @@ namespace soldavex.ValheimMods
                     if (weapon != null && IsThrowable(weapon))
                     {
                         Log.Debug("Throwing One");
-                        forceThrowingAttack = true;
-                        __instance.StartAttack(null, true);
+                        ForceThrow(__instance);
                     }
                 }
+            }
+
+            /// <summary>
+            /// Starts a forced throw; when it does not start, the flag is put back as it was, so it
+            /// stays only for an attack in progress.
+            /// </summary>
+            private static void ForceThrow(Player player)
+            {
+                bool wasForced = forceThrowingAttack;
+                forceThrowingAttack = true;
+                if (!player.StartAttack(null, true)) forceThrowingAttack = wasForced;
             }
         }
 
@@ -2324,6 +2343,9 @@ namespace soldavex.ValheimMods
                                 break;
                             case "weaponwisps":
                                 Cfg.weaponWisps.Value = value.Equals("true");
+                                break;
+                            case "weaponeitr":
+                                Cfg.weaponEitr.Value = value.Equals("true");
                                 break;
                             case "weaponeggs":
                                 Cfg.weaponEggs.Value = value.Equals("true");

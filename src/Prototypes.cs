@@ -418,7 +418,8 @@ namespace soldavex.ValheimMods
         {
             var go = projectile.gameObject;
 
-            projectile.m_hitEffects = item.m_shared.m_hitEffect;
+            // The projectile gets a list of its own, so the weapon's hit effects stay as they are.
+            projectile.m_hitEffects = new EffectList();
 
             // Weaponized items use their own built effect list. All other items reuse the weapon's
             // hit effects without camera shake.

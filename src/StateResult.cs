@@ -18,5 +18,10 @@ namespace soldavex.ValheimMods
         public bool Result { get; set; }
 
         public bool UseState { get; set; }
+
+        /// <summary>
+        /// The item's own secondary attack, put back after the game has started the built one.
+        /// </summary>
+        public Attack SecondaryAttack { get; set; }
     }
 }

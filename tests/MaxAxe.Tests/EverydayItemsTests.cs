@@ -59,6 +59,18 @@ namespace MaxAxe.Tests
         }
 
         [Fact]
+        public void WispThrowLeavesTheClubsMeleeHitEffectsAlone()
+        {
+            ThrowMode();
+            string thrown = game.Run("give Club", "give Wisp", "spawn Greyling 1.5", "equip Wisp", "attack", "wait 2", "world");
+            game.Set("General", "MeleeAttack", true);
+            string melee = game.Run("equip Club", "attack", "wait 1", "world");
+            int Count(string text, string effect) => text.Split('\n').Count(l => l.StartsWith(effect));
+            Assert.Equal(Count(thrown, "fx_hit_camshake(Clone)") + 1, Count(melee, "fx_hit_camshake(Clone)"));
+            Assert.Equal(Count(thrown, "vfx_frostarrow_hit(Clone)"), Count(melee, "vfx_frostarrow_hit(Clone)"));
+        }
+
+        [Fact]
         public void TankardIsThrownThenBackToDrinking()
         {
             ThrowMode();

@@ -34,15 +34,7 @@ namespace MaxAxe.Tests
             HostProgram.Start(PluginDir, false);
             Plugin = HostProgram.Plugins.Single();
             StartOutput = output.ToString();
-            foreach (GameObject item in ObjectDB.instance.m_items)
-            {
-                ItemDrop.ItemData.SharedData shared = item.GetComponent<ItemDrop>().m_itemData.m_shared;
-                secondaryAttacks[shared] = shared.m_secondaryAttack;
-            }
         }
-
-        /// <summary>The items' own secondary attacks: a secondary attack puts the one it uses in the shared item data.</summary>
-        private readonly Dictionary<ItemDrop.ItemData.SharedData, Attack> secondaryAttacks = new Dictionary<ItemDrop.ItemData.SharedData, Attack>();
 
         /// <summary>Runs host command lines and returns what they printed.</summary>
         public string Run(params string[] lines)
@@ -69,7 +61,6 @@ namespace MaxAxe.Tests
             for (int i = 0; i + 2 < settings.Length; i += 3) Set((string)settings[i], (string)settings[i + 1], settings[i + 2]);
             foreach (ItemDrop.ItemData item in Player.GetInventory().GetAllItems().ToList()) Player.UnequipItem(item, false);
             Player.GetInventory().GetAllItems().Clear();
-            foreach (var pair in secondaryAttacks) pair.Key.m_secondaryAttack = pair.Value;
             foreach (ItemDrop drop in UnityEngine.Object.FindObjectsOfType<ItemDrop>()) UnityEngine.Object.DestroyImmediate(drop.gameObject);
             foreach (Character c in Character.GetAllCharacters().Where(c => !c.IsPlayer()).ToList()) UnityEngine.Object.DestroyImmediate(c.gameObject);
             Run("wait 0.1");

@@ -54,6 +54,16 @@ namespace MaxAxe.Tests
         }
 
         [Fact]
+        public void ForcedThrowFromAStackLeavesTheNextSecondaryAttackMelee()
+        {
+            game.Reset();
+            string inv = game.Run("give Stone 3", "give AxeBronze", "spawn Greyling 1.5", "equip Stone", "key T", "wait 1",
+                "equip AxeBronze", "attack", "wait 1", "inv");
+            Assert.Contains("Stone 2/", inv);
+            Assert.Contains("Right hand AxeBronze", inv);
+        }
+
+        [Fact]
         public void ConsoleSetsAndReloadsSettingsAndKeepsMaxAxeLinesFromTheGame()
         {
             game.Reset("General", "MeleeAttack", false);
@@ -86,6 +96,7 @@ namespace MaxAxe.Tests
         [InlineData("maxaxe targetadjustment=50", "General", "TargetAdjustment", null, "20")]
         [InlineData("maxaxe dynamics=better", "Throwing Dynamics", "ThrowingMode", null, "Better")]
         [InlineData("maxaxe weaponfinder=nonsense", "General", "WeaponFinder", "Autopick", "Wishbone")]
+        [InlineData("maxaxe weaponeitr=false", "General", "WeaponEitr", null, "false")]
         public void ConsoleParsesValuesWithClampingAndFallbacks(string line, string section, string key, string start, string expected)
         {
             game.Reset();

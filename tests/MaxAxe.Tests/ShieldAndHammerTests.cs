@@ -51,6 +51,21 @@ namespace MaxAxe.Tests
         }
 
         [Fact]
+        public void SpearMeleeLeavesTheShieldAndAxeThrowsTheirOwnAttacks()
+        {
+            game.Reset();
+            game.Run("give SpearBronze", "give KnifeFlint", "give ShieldWood", "give AxeBronze", "spawn Greyling 1.5",
+                "equip SpearBronze", "attack", "wait 1", "relog", "equip KnifeFlint", "equip ShieldWood", "key G", "wait 2", "pickup");
+            string inv = game.Run("inv");
+            Assert.Single(inv.Split('\n'), l => l.StartsWith("ShieldWood "));
+            Assert.Contains("left hand ShieldWood", inv);
+
+            game.Set("General", "MeleeAttack", false);
+            game.Run("equip AxeBronze", "attack", "wait 0.5");
+            Assert.DoesNotContain("AxeBronze ", game.Run("inv"));
+        }
+
+        [Fact]
         public void OverhandThrowAfterAnUnderhandOneUsesTheSpearAnimationAgain()
         {
             game.Reset("General", "UnderhandShield", true);
