@@ -120,14 +120,22 @@ public static class HostProgram
                 case "give":
                     GameObject prefab = ObjectDB.instance.GetItemPrefab(w[1]);
                     if (prefab == null) { Say("No such item " + w[1]); break; }
-                    item = prefab.GetComponent<ItemDrop>().m_itemData.Clone();
-                    item.m_dropPrefab = prefab;
-                    item.m_stack = w.Length > 2 ? int.Parse(w[2]) : 1;
-                    item.m_quality = w.Length > 3 ? int.Parse(w[3]) : 1;
-                    item.m_durability = item.GetMaxDurability();
-                    int given = item.m_stack;
-                    player.GetInventory().AddItem(item);
-                    Say($"Given {given - Math.Max(0, item.m_stack)} {w[1]}");
+                    // The game's add puts the rest of a stack into one slot, so the items go over
+                    // in pieces of at most a stack each.
+                    int count = w.Length > 2 ? int.Parse(w[2]) : 1, given = 0;
+                    bool added = true;
+                    while (added && given < count)
+                    {
+                        item = prefab.GetComponent<ItemDrop>().m_itemData.Clone();
+                        item.m_dropPrefab = prefab;
+                        item.m_stack = Math.Min(count - given, Math.Max(1, item.m_shared.m_maxStackSize));
+                        item.m_quality = w.Length > 3 ? int.Parse(w[3]) : 1;
+                        item.m_durability = item.GetMaxDurability();
+                        int piece = item.m_stack;
+                        added = player.GetInventory().AddItem(item);
+                        given += piece - Math.Max(0, item.m_stack);
+                    }
+                    Say($"Given {given} {w[1]}");
                     break;
                 case "equip":
                 case "unequip":

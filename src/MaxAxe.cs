@@ -940,6 +940,7 @@ namespace soldavex.ValheimMods
                     if (!added) break;
                 }
                 if (added) item.m_shared.m_maxStackSize = Math.Max(item.m_stack, 1);
+                __result = added;
                 return false;
             }
         }

@@ -15,7 +15,7 @@ public static class GamePrefabs
 
     public static readonly Dictionary<string, string> Words = new Dictionary<string, string>
     {
-        { "msg_broke", "$1 broke" }, { "msg_added", "Added" },
+        { "msg_broke", "$1 broke" }, { "msg_added", "Added" }, { "inventory_full", "Inventory full" },
         { "item_axe_bronze", "Bronze axe" }, { "item_spear_bronze", "Bronze spear" }, { "item_knife_flint", "Flint knife" },
         { "item_knife_butcher", "Butcher knife" }, { "item_club", "Club" }, { "item_mace_bronze", "Bronze mace" },
         { "item_mace_silver", "Frostner" }, { "item_sword_bronze", "Bronze sword" }, { "item_thswordkrom", "Krom" },

@@ -166,9 +166,12 @@ public class Humanoid : Character
         ItemDrop itemDrop = go.GetComponent<ItemDrop>();
         if (itemDrop == null || !itemDrop.CanPickup()) return false;
         ItemDrop.ItemData item = itemDrop.m_itemData;
-        if (!m_inventory.CanAddItem(item)) return false;
         int amount = item.m_stack;
-        m_inventory.AddItem(item);
+        if (!m_inventory.CanAddItem(item) || !m_inventory.AddItem(item))
+        {
+            Message(MessageHud.MessageType.Center, "$inventory_full");
+            return false;
+        }
         Message(MessageHud.MessageType.TopLeft, "$msg_added " + item.m_shared.m_name, amount, item.GetIcon());
         ZNetScene.instance.Destroy(go);
         return true;

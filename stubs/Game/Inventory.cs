@@ -52,11 +52,6 @@ public class Inventory
         return new Vector2i(-1, -1);
     }
 
-    private ItemDrop.ItemData FindFreeStack(ItemDrop.ItemData item)
-    {
-        return m_inventory.Find(i => i != item && i.m_shared.m_name == item.m_shared.m_name && i.m_quality == item.m_quality && i.m_stack < i.m_shared.m_maxStackSize);
-    }
-
     public bool CanAddItem(ItemDrop.ItemData item)
     {
         int room = 0;
@@ -68,7 +63,10 @@ public class Inventory
         return room >= item.m_stack;
     }
 
-    /// <summary>Adds the whole stack: first onto stacks of the same item with room, then into empty slots.</summary>
+    /// <summary>
+    /// Adds the stack: first onto stacks of the same item with room, then the rest into one empty
+    /// slot; false when there is none.
+    /// </summary>
     public bool AddItem(ItemDrop.ItemData item)
     {
         foreach (ItemDrop.ItemData stack in new List<ItemDrop.ItemData>(m_inventory))
@@ -77,12 +75,8 @@ public class Inventory
             if (stack.m_shared.m_name != item.m_shared.m_name || stack.m_quality != item.m_quality) continue;
             AddItem(item, Mathf.Min(item.m_stack, stack.m_shared.m_maxStackSize - stack.m_stack), stack.m_gridPos.x, stack.m_gridPos.y);
         }
-        while (item.m_stack > 0)
-        {
-            Vector2i slot = FindEmptySlot(true);
-            if (slot.x < 0 || !AddItem(item, Mathf.Min(item.m_stack, Mathf.Max(1, item.m_shared.m_maxStackSize)), slot.x, slot.y)) break;
-        }
-        return item.m_stack <= 0;
+        Vector2i slot = FindEmptySlot(true);
+        return item.m_stack <= 0 || AddItem(item, item.m_stack, slot.x, slot.y);
     }
 
     /// <summary>

@@ -106,6 +106,7 @@ namespace MaxAxe.Tests
             game.Run("give AxeBronze 3", "give Stone 3", "drop AxeBronze", "/maxaxe stackableweapons=false");
             Assert.Equal(false, game.Setting("General", "StackableWeapons").BoxedValue);
             string output = game.Run("pickup", "inv", "world", "move AxeBronze 2 0");
+            Assert.Contains("Nothing picked up", game.Run("pickup"));
             Assert.Equal(3, Regex.Matches(output, @"AxeBronze 1/1 durability 100/100").Count);
             Assert.DoesNotContain("AxeBronze(Clone)", output);
             Assert.Contains($"Stone 3/50 durability 100/100 quality 1 slot (1, 0) amount text 3/50 {White} hotkey {White}", output);
