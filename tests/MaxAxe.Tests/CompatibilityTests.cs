@@ -146,9 +146,6 @@ namespace MaxAxe.Tests
             game.Reset();
             Animator animator = Traverse.Create(game.Player).Field("m_animator").GetValue<Animator>();
             RuntimeAnimatorController original = animator.runtimeAnimatorController;
-            // StartAttack leaves the melee attack in the spear's shared data; it is put back after.
-            ItemDrop.ItemData.SharedData spear = ObjectDB.instance.GetItemPrefab("SpearBronze").GetComponent<ItemDrop>().m_itemData.m_shared;
-            Attack spearThrow = spear.m_secondaryAttack;
             Patch(DualWield, typeof(ZSyncAnimation), "RPC_SetTrigger", postfix: nameof(Mark));
             try
             {
@@ -162,7 +159,6 @@ namespace MaxAxe.Tests
             {
                 Unpatch(DualWield);
                 animator.runtimeAnimatorController = original;
-                spear.m_secondaryAttack = spearThrow;
             }
         }
     }
