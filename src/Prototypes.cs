@@ -128,7 +128,7 @@ namespace soldavex.ValheimMods
             try
             {
                 // Instantiates the flint spear projectile and moves its "trail" child under a new
-                // root, which is then kept as the shared prototype.
+                // root, which is then kept as the shared prototype; the rest of the clone is destroyed.
                 if (trailPrototype == null)
                 {
                     var source = Utils.GetPrefab("flintspear_projectile");
@@ -138,6 +138,7 @@ namespace soldavex.ValheimMods
                     trailPrototype = new GameObject("trail");
                     trailSource.transform.parent = trailPrototype.transform;
                     trailSource.localPosition = new Vector3(0, 0, 0);
+                    GameObject.Destroy(clone);
                 }
                 if (trailPrototype != null)
                     child = GameObject.Instantiate(trailPrototype) as GameObject;

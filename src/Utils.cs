@@ -312,9 +312,8 @@ namespace soldavex.ValheimMods
             var fields = type.GetFields(boxingFlags);
             foreach (var field in fields)
             {
-                field.SetValue(boxedDestCmp, field.GetValue(original));
+                field.SetValue(copy, field.GetValue(original));
             }
-            copy = boxedDestCmp;
 
             return true;
         }

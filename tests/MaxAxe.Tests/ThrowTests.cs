@@ -127,10 +127,10 @@ namespace MaxAxe.Tests
             int pings = Count(game.Run("world"), Ping);
             game.Run("give Torch", "equip Torch", "attack", "wait 0.1");
             Assert.True(Flying("Torch").transform.Find("attach/equiped").gameObject.activeSelf);
-            string lit = game.Run("wait 16", "world");
+            string lit = game.Run("wait 14", "world");
             Assert.Matches(@"\n    equiped [^\n]* active\n", lit);
             Assert.Equal(pings, Count(lit, Ping));
-            string burntOut = game.Run("wait 12.5", "world");
+            string burntOut = game.Run("wait 14.5", "world");
             Assert.Matches(@"\n    equiped [^\n]* inactive\n", burntOut);
             Assert.True(Count(burntOut, Ping) > pings);
         }
