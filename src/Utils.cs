@@ -297,16 +297,6 @@ namespace soldavex.ValheimMods
                 log.Debug("Destination component is null");
                 return false;
             }
-            var boxedDest = Activator.CreateInstance(type);
-            if (boxedDest == null) {
-                log.Debug("Destination component is null");
-                return false;
-            }
-            var boxedDestCmp = (Component)(object)boxedDest;
-            if (boxedDestCmp == null) {
-                log.Debug("Boxed component is null");
-                return false;
-            }
             // Static fields are included, so they are copied along with instance fields.
             var boxingFlags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
             var fields = type.GetFields(boxingFlags);
