@@ -7,8 +7,8 @@ using Xunit;
 namespace MaxAxe.Tests
 {
     /// <summary>
-    /// Job 16: other mods' Harmony patches, made here under their ids, found and handled when the
-    /// main menu starts again (FejdStartup.Awake) or while playing.
+    /// Other mods' Harmony patches, made here under their ids, found and handled when the main
+    /// menu starts again (FejdStartup.Awake) or while playing.
     /// </summary>
     [Collection("Game")]
     public class CompatibilityTests

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace MaxAxe.Tests
 {
-    /// <summary>Everyday items as weapons (job 9) and the throwing status on the HUD (job 10).</summary>
+    /// <summary>Everyday items as weapons and the throwing status on the HUD.</summary>
     [Collection("Game")]
     public class EverydayItemsTests
     {
