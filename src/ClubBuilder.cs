@@ -12,7 +12,7 @@ namespace soldavex.ValheimMods
     /// </summary>
     public static SecondaryAttacks GetSecondaryAttacks(ItemDrop.ItemData item)
     {
-      SecondaryAttacks process = new SecondaryAttacks();
+      SecondaryAttacks attacks = new SecondaryAttacks();
       AttackPrototype spear = GetAttackPrototype("SpearBronze");
       AttackPrototype club = GetAttackPrototype("MaceBronze");
       Logging log = Logging.GetLogger();
@@ -21,29 +21,29 @@ namespace soldavex.ValheimMods
       if (!string.IsNullOrEmpty(item.m_shared.m_secondaryAttack.m_attackAnimation))
       {
         log.Debug("Using club secondary melee attack");
-        process.melee = item.m_shared.m_secondaryAttack.Clone();
+        attacks.melee = item.m_shared.m_secondaryAttack.Clone();
       }
       else
       {
         log.Debug("Creating club secondary melee attack");
-        process.melee = item.m_shared.m_attack.Clone();
+        attacks.melee = item.m_shared.m_attack.Clone();
         // The melee attack passes 2 for all five factors, while the projectile attack below passes
         // 1.
-        ConfigAttackForWeapon(process.melee, item, item.m_shared.m_attack, 2f, 2f, 2f, 2f, 2f);
-        process.melee.m_attackAnimation = club.secondaryAttack.m_attackAnimation;
+        ConfigAttackForWeapon(attacks.melee, item, item.m_shared.m_attack, 2f, 2f, 2f, 2f, 2f);
+        attacks.melee.m_attackAnimation = club.secondaryAttack.m_attackAnimation;
         // m_animEvent is set through Traverse reflection rather than by direct assignment.
-        Traverse.Create(process.melee).Field("m_animEvent").SetValue(club.secondaryAnimationEvent);
-        process.melee.m_attackType = club.secondaryAttack.m_attackType;
-        process.melee.m_attackAngle = club.secondaryAttack.m_attackAngle;
+        Traverse.Create(attacks.melee).Field("m_animEvent").SetValue(club.secondaryAnimationEvent);
+        attacks.melee.m_attackType = club.secondaryAttack.m_attackType;
+        attacks.melee.m_attackAngle = club.secondaryAttack.m_attackAngle;
       }
 
       log.Debug("Creating club secondary projectile attack");
-      process.projectile = spear.secondaryAttack.Clone();
-      ConfigAttackForWeapon(process.projectile, item, item.m_shared.m_secondaryAttack, 1f, 1f, 1f, 1f, 1f);
+      attacks.projectile = spear.secondaryAttack.Clone();
+      ConfigAttackForWeapon(attacks.projectile, item, item.m_shared.m_secondaryAttack, 1f, 1f, 1f, 1f, 1f);
       // The projectile prefab copied from the spear is cleared after cloning.
-      process.projectile.m_attackProjectile = null;
+      attacks.projectile.m_attackProjectile = null;
 
-      return process;
+      return attacks;
     }
   }
 }

@@ -11,22 +11,22 @@ namespace soldavex.ValheimMods
     /// </summary>
     public static SecondaryAttacks GetSecondaryAttacks(ItemDrop.ItemData item)
     {
-      SecondaryAttacks process = new SecondaryAttacks();
+      SecondaryAttacks attacks = new SecondaryAttacks();
       AttackPrototype spear = GetAttackPrototype("SpearBronze");
       Logging log = Logging.GetLogger();
 
-      process.melee = null;
+      attacks.melee = null;
 
       log.Debug("Creating egg secondary projectile attack");
       // Cloned so that the shared SpearBronze prototype is left untouched.
-      process.projectile = spear.secondaryAttack.Clone();
-      process.projectile.m_attackStamina = 2f;
-      process.projectile.m_attackAnimation = spear.secondaryAttack.m_attackAnimation;
-      Traverse.Create(process.projectile).Field("m_animEvent").SetValue(spear.secondaryAnimationEvent);
+      attacks.projectile = spear.secondaryAttack.Clone();
+      attacks.projectile.m_attackStamina = 2f;
+      attacks.projectile.m_attackAnimation = spear.secondaryAttack.m_attackAnimation;
+      Traverse.Create(attacks.projectile).Field("m_animEvent").SetValue(spear.secondaryAnimationEvent);
       // The projectile prefab inherited from the spear is cleared.
-      process.projectile.m_attackProjectile = null;
+      attacks.projectile.m_attackProjectile = null;
 
-      return process;
+      return attacks;
     }
   }
 }

@@ -11,19 +11,19 @@ namespace soldavex.ValheimMods
     /// </summary>
     public static SecondaryAttacks GetSecondaryAttacks(ItemDrop.ItemData item)
     {
-      SecondaryAttacks process = new SecondaryAttacks();
+      SecondaryAttacks attacks = new SecondaryAttacks();
       AttackPrototype spear = GetAttackPrototype("SpearBronze");
       Logging log = Logging.GetLogger();
 
       log.Debug("Using knife secondary melee attack");
-      process.melee = item.m_shared.m_secondaryAttack.Clone();
+      attacks.melee = item.m_shared.m_secondaryAttack.Clone();
       log.Debug("Creating knife secondary projectile attack");
-      process.projectile = spear.secondaryAttack.Clone();
-      ConfigAttackForWeapon(process.projectile, item, item.m_shared.m_secondaryAttack, 1f, 1f, 1f, 1f, 1f);
+      attacks.projectile = spear.secondaryAttack.Clone();
+      ConfigAttackForWeapon(attacks.projectile, item, item.m_shared.m_secondaryAttack, 1f, 1f, 1f, 1f, 1f);
       // The projectile prefab inherited from the spear is cleared.
-      process.projectile.m_attackProjectile = null;
+      attacks.projectile.m_attackProjectile = null;
  
-      return process;
+      return attacks;
     }
   }
 }

@@ -309,12 +309,12 @@ namespace soldavex.ValheimMods
 
         public static void GroupsChange(object o, EventArgs e)
         {
-            SettingChangedEventArgs across = e as SettingChangedEventArgs;
+            SettingChangedEventArgs eventArgs = e as SettingChangedEventArgs;
             // Only a change to off is handled; the matching item is taken out of the right hand.
             // Tankards are left alone.
-            if(!(bool) across.ChangedSetting.BoxedValue)
+            if(!(bool) eventArgs.ChangedSetting.BoxedValue)
             {
-                switch (across.ChangedSetting.Definition.Key)
+                switch (eventArgs.ChangedSetting.Definition.Key)
                 {
                     case "WeaponStones":
                         UnEquipNonWeapon("Stone");
@@ -482,8 +482,8 @@ namespace soldavex.ValheimMods
         public static void ConfigExcludedPrefabs()
         {
             List<string> allExcludes = new List<string>(internalExcludes);
-            List<string> harmonyExcludes = Prefabs.GetExternalExcludes();
-            if (harmonyExcludes != null) allExcludes.AddRange(harmonyExcludes);
+            List<string> externalExcludes = Prefabs.GetExternalExcludes();
+            if (externalExcludes != null) allExcludes.AddRange(externalExcludes);
             allExcludes.AddRange(Utils.GetDelimitedStringAsList(Cfg.externalExclude.Value, ','));
 
             prefabExcludes = allExcludes.ToHashSet();

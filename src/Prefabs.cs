@@ -38,9 +38,9 @@ namespace soldavex.ValheimMods
             }
             catch (System.Exception)
             {
-                Logging i = Logging.GetLogger();
+                Logging log = Logging.GetLogger();
 
-                i.Warning($"Can't read external prefabs exclude list");
+                log.Warning($"Can't read external prefabs exclude list");
             };
             return null;
 

@@ -198,15 +198,15 @@ namespace soldavex.ValheimMods
                 return prototype;
             }
 
-            GameObject atgeir = ObjectDB.instance.GetItemPrefab(prefabName);
+            GameObject prefab = ObjectDB.instance.GetItemPrefab(prefabName);
 
-            if (atgeir == null)
+            if (prefab == null)
             {
                 Log.Debug("Missing prefab " + prefabName);
                 return null;
             }
 
-            if (!atgeir.TryGetComponent<ItemDrop>(out var component))
+            if (!prefab.TryGetComponent<ItemDrop>(out var component))
             {
                 Log.Debug("Missing prefab ItemDrop for " + prefabName);
                 return null;

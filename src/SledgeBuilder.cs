@@ -12,14 +12,14 @@ namespace soldavex.ValheimMods
         {
 
             var attacks = new SecondaryAttacks();
-            var bronzeSpear = Prototypes.GetAttackPrototype("AtgeirBronze");
+            var bronzeAtgeir = Prototypes.GetAttackPrototype("AtgeirBronze");
             var BronzePick = Prototypes.GetAttackPrototype("PickaxeBronze");
             var log = Logging.GetLogger();
             log.Debug("Creating sledge secondary melee attack");
-            attacks.melee = bronzeSpear.secondaryAttack.Clone();
+            attacks.melee = bronzeAtgeir.secondaryAttack.Clone();
             Prototypes.ConfigAttackForWeapon(attacks.melee, item, item.m_shared.m_attack, 1f, 1f, 2f, 2f, 2f);
             log.Debug("Creating sledge secondary projectile attack");
-            attacks.projectile = bronzeSpear.secondaryAttack.Clone();
+            attacks.projectile = bronzeAtgeir.secondaryAttack.Clone();
             attacks.projectile.m_attackAnimation = BronzePick.primaryAttack.m_attackAnimation;
             Traverse.Create(attacks.projectile).Field("m_animEvent").SetValue(BronzePick.primaryAnimationEvent);
             attacks.projectile.m_attackType = Attack.AttackType.Projectile;

@@ -298,8 +298,8 @@ namespace soldavex.ValheimMods
                 return false;
             }
             // Static fields are included, so they are copied along with instance fields.
-            var boxingFlags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-            var fields = type.GetFields(boxingFlags);
+            var bindingFlags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+            var fields = type.GetFields(bindingFlags);
             foreach (var field in fields)
             {
                 field.SetValue(copy, field.GetValue(original));
@@ -336,8 +336,8 @@ namespace soldavex.ValheimMods
                 return false;
             }
 
-            var boxingFlags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-            var fields = origType.GetFields(boxingFlags);
+            var bindingFlags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+            var fields = origType.GetFields(bindingFlags);
             foreach (var field in fields)
             {
                 field.SetValue(target, field.GetValue(original));
