@@ -133,7 +133,7 @@ namespace soldavex.ValheimMods
                 {
                     var source = Utils.GetPrefab("flintspear_projectile");
 
-                    var clone = GameObject.Instantiate(source) as GameObject;
+                    var clone = GameObject.Instantiate(source);
                     var trailSource = clone.transform.Find("trail");
                     trailPrototype = new GameObject("trail");
                     trailSource.transform.parent = trailPrototype.transform;
@@ -141,7 +141,7 @@ namespace soldavex.ValheimMods
                     GameObject.Destroy(clone);
                 }
                 if (trailPrototype != null)
-                    child = GameObject.Instantiate(trailPrototype) as GameObject;
+                    child = GameObject.Instantiate(trailPrototype);
 
                 if (child != null)
                 {
@@ -407,11 +407,8 @@ namespace soldavex.ValheimMods
             attack.m_forceMultiplier = baseAttack.m_forceMultiplier * forceMux;
             attack.m_staggerMultiplier = baseAttack.m_staggerMultiplier * staggerMux;
 
-            var tAttack = Traverse.Create(attack);
-            tAttack.Field("m_attackChainLevels").SetValue(0);
-            var weapon = tAttack.Field("m_weapon").GetValue<ItemDrop.ItemData>();
-            weapon = item.Clone();
-            return weapon;
+            Traverse.Create(attack).Field("m_attackChainLevels").SetValue(0);
+            return item.Clone();
 
         }
 

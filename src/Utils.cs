@@ -187,8 +187,7 @@ namespace soldavex.ValheimMods
         public static List<GameObject> GetGameObjectsOfTypeInRange(System.Type t, Vector3 point, float radius)
         {
             // The comparison is strict, so an object exactly at radius is excluded.
-            var goList = Utils.GetGameObjectsOfType(t).Where(x => Vector3.Distance(x.transform.position, point) < radius).ToList();
-            return goList;
+            return Utils.GetGameObjectsOfType(t).Where(x => Vector3.Distance(x.transform.position, point) < radius).ToList();
         }
 
 
@@ -196,8 +195,7 @@ namespace soldavex.ValheimMods
         {
             // Positive when the solid surface lies below water level, e.g. water at 30 and ground
             // at 27 gives depth 3.
-            float rawDepth = ZoneSystem.instance.m_waterLevel - GetSolidHeight(p);
-            return rawDepth;
+            return ZoneSystem.instance.m_waterLevel - GetSolidHeight(p);
         }
 
         public static List<string> GetDelimitedStringAsList(string delimitedString, char delimiter)
@@ -318,11 +316,9 @@ namespace soldavex.ValheimMods
             Logging log = Logging.GetLogger();
             Type origType = original.GetType();
             Type targetType = target.GetType();
-            object boxed = null;
 
             if(origType == null) {
                 log.Warning("Copy Object: Source object is null");
-                boxed = Activator.CreateInstance(origType);
                 return false;
             }
 
