@@ -1,5 +1,5 @@
 // Stand-in for the game's content: the item, projectile, effect and creature prefabs that MaxAxe
-// and its jobs name, with plain vanilla-like stats, and the player. Art is blank: empty objects
+// and the host use, with plain vanilla-like stats, and the player. Art is blank: empty objects
 // with the names and child transforms that MaxAxe looks up.
 using System.Collections.Generic;
 using UnityEngine;
